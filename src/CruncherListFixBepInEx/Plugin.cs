@@ -5,7 +5,6 @@ using BepInEx.Unity.IL2CPP;
 using CruncherListFix;
 using HarmonyLib;
 using Il2CppInterop.Runtime;
-using Il2CppInterop.Runtime.Injection;
 
 namespace CruncherListFix;
 
