@@ -1,12 +1,11 @@
-// Stand-in for BepInEx 6 (IL2CPP), the loader that hosts the plugin: its plugin attribute,
-// BasePlugin with the log source and config file the loader hands a plugin, and both of those.
-using System.Globalization;
+// Stand-in for BepInEx 6 (IL2CPP), the loader that hosts the plugin: the plugin attribute,
+// BasePlugin, and the log source and config file that it hands a plugin.
+using System.Reflection;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 
 namespace BepInEx
 {
-    [AttributeUsage(AttributeTargets.Class)]
     public class BepInPlugin : Attribute
     {
         public string GUID, Name;
@@ -25,9 +24,9 @@ namespace BepInEx.Unity.IL2CPP
         // The loader's part: a log source named after the plugin, and BepInEx/config/GUID.cfg.
         protected BasePlugin()
         {
-            var info = (BepInPlugin)Attribute.GetCustomAttribute(GetType(), typeof(BepInPlugin))!;
+            var info = GetType().GetCustomAttribute<BepInPlugin>()!;
             Log = new ManualLogSource(info.Name);
-            Config = new ConfigFile(Path.Combine("BepInEx", "config", info.GUID + ".cfg"));
+            Config = new ConfigFile($"BepInEx/config/{info.GUID}.cfg");
         }
 
         public abstract void Load();
@@ -43,30 +42,21 @@ namespace BepInEx.Configuration
 
     public class ConfigFile
     {
-        private readonly Dictionary<string, string> _values = new();
+        private readonly Dictionary<(string, string), string> _values = new();
 
-        // "key = value" lines under "[section]" headers; no file holds no values.
+        // "key = value" lines under "[section]" lines; no file holds no values.
         public ConfigFile(string path)
         {
-            if (!File.Exists(path)) return;
-
             var section = "";
-            foreach (var raw in File.ReadAllLines(path))
-            {
-                var line = raw.Trim();
-                if (line.StartsWith('[') && line.EndsWith(']')) section = line[1..^1].Trim();
-                else if (!line.StartsWith('#') && line.IndexOf('=') is var i and > 0)
-                    _values[$"{section}/{line[..i].Trim()}"] = line[(i + 1)..].Trim();
-            }
+            foreach (var line in File.Exists(path) ? File.ReadAllLines(path) : Array.Empty<string>())
+                if (line.StartsWith('[')) section = line.Trim('[', ']');
+                else if (line.Split('=') is { Length: 2 } pair) _values[(section, pair[0].Trim())] = pair[1].Trim();
         }
 
-        public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
+        public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) => new()
         {
-            var entry = new ConfigEntry<T> { Value = defaultValue };
-            if (_values.TryGetValue($"{section}/{key}", out var text))
-                entry.Value = (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
-            return entry;
-        }
+            Value = _values.TryGetValue((section, key), out var text) ? (T)Convert.ChangeType(text, typeof(T)) : defaultValue
+        };
     }
 }
 

@@ -3,12 +3,7 @@
 using System.Runtime.CompilerServices;
 using Il2CppInterop.Runtime;
 
-public class Passcode
-{
-    public List<int> digits = new();
-
-    public List<int> GetDigits() => digits;
-}
+public class Passcode { public List<int> digits = new(); public List<int> GetDigits() => digits; }
 
 public class Human
 {
@@ -65,11 +60,7 @@ public class ComputerOSMultiSelect : Il2CppObjectBase
     public List<ComputerOSMultiSelectElement> spawned = new();
     public ComputerOSMultiSelectElement? selected;
 
-    public class OSMultiOption
-    {
-        public string text = "";
-        public Human? human;
-    }
+    public class OSMultiOption { public string text = ""; public Human? human; }
 
     public void UpdateElements(List<OSMultiOption> options)
     {
@@ -91,7 +82,6 @@ public class ComputerLogin
     public ComputerOSMultiSelect? loginSelection = new();
     public bool inputCodeActive;
 
-    // Lists the accounts of the cruncher's address.
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnSetup()
     {
@@ -101,7 +91,7 @@ public class ComputerLogin
         loginSelection!.UpdateElements(options);
     }
 
-    // A row was clicked: the game waits for its code.
+    // A row was clicked: the game waits for the code.
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnNewUserSelected() { }
 
@@ -118,7 +108,6 @@ public class ComputerLogin
 
 public class VMailApp
 {
-    public ComputerController? controller;
     public ComputerOSMultiSelect threadSelection = new();
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -63,6 +63,34 @@ public static class HotelLogin
     }
 
     /// <summary>
+    /// Adds the player's own account to a rented room's login list as it is spawned.
+    /// </summary>
+    [HarmonyPatch(typeof(ComputerOSMultiSelect), nameof(ComputerOSMultiSelect.SpawnList))]
+    public static class AddAccount
+    {
+        [HarmonyPrefix]
+        public static void Prefix(ComputerOSMultiSelect __instance)
+        {
+            if (_loginList == IntPtr.Zero || __instance.Pointer != _loginList) return;
+
+            try
+            {
+                var player = Player.Instance;
+                if (player == null) return;
+
+                foreach (var option in __instance.allOptions)
+                    if (option?.human != null && option.human.humanID == player.humanID) return;
+
+                __instance.allOptions.Add(new ComputerOSMultiSelect.OSMultiOption { text = player.GetInitialledName(), human = player });
+
+                if (Plugin.Cfg.DebugLogging.Value)
+                    Plugin.Log.LogInfo("added your account to the hotel room's login list");
+            }
+            catch (Exception e) { Plugin.Log.LogWarning($"Could not add your account to the hotel room's login list: {e}"); }
+        }
+    }
+
+    /// <summary>
     /// When the player's own account is selected, signs in through the game's own sign-in.
     /// </summary>
     [HarmonyPatch(typeof(ComputerLogin), nameof(ComputerLogin.OnNewUserSelected))]

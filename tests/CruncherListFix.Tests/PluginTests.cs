@@ -9,17 +9,13 @@ namespace CruncherListFix.Tests;
 
 public class PluginTests
 {
-    private static readonly string LoadOutput;
+    private static readonly StringWriter Log = new();
     private static readonly List<int> OwnedSeenBySpawnList = new();
 
     static PluginTests()
     {
-        var console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
+        Console.SetOut(Log);
         new Plugin().Load();
-        Console.SetOut(console);
-        LoadOutput = output.ToString();
 
         new Harmony("tests").Patch(AccessTools.Method(typeof(ComputerOSMultiSelect), nameof(ComputerOSMultiSelect.SpawnList)),
             new HarmonyMethod(typeof(PluginTests), nameof(SeeOwned)) { after = new[] { PluginInfo.Guid } });
@@ -27,33 +23,33 @@ public class PluginTests
 
     private static void SeeOwned() => OwnedSeenBySpawnList.Add(Player.Instance!.apartmentsOwned.Count);
 
-    // A player with a passcode, and the login app on the cruncher of hotel room 7, which has an account of its own.
-    private static (Player player, ComputerLogin login) Stay(bool rented)
+    // The player, with a passcode, opens the login app on the cruncher of hotel room 7, which has an account of its own.
+    private static ComputerLogin OpenLogin(bool rented)
     {
-        var player = Player.Instance = new Player { humanID = 1, firstName = "Ada", surName = "Moss", passcode = new Passcode { digits = { 4, 2 } } };
-        var room = new NewAddress { id = 7, inhabitants = { new Human { humanID = 2, firstName = "Room", surName = "Seven" } } };
+        Player.Instance = new Player { humanID = 1, firstName = "Ada", surName = "Moss", passcode = new Passcode { digits = { 4, 2 } } };
         GameplayController.Instance = new GameplayController();
         if (rented) GameplayController.Instance.hotelGuests.Add(new GameplayController.HotelGuest { humanID = 1, addID = 7 });
+        var room = new NewAddress { id = 7, inhabitants = { new Human { humanID = 2, firstName = "Room", surName = "Seven" } } };
         var node = new NewNode { gameLocation = new NewGameLocation { thisAsAddress = room } };
-        return (player, new ComputerLogin { controller = new ComputerController { ic = new InteractableController { interactable = new Interactable { node = node } } } });
+        var login = new ComputerLogin { controller = new ComputerController { ic = new InteractableController { interactable = new Interactable { node = node } } } };
+        login.OnSetup();
+        return login;
     }
 
-    // Selects an account as a click does; returns the cruncher afterwards.
-    private static ComputerController SignIn(bool rented, bool ownAccount = true, bool passcode = true, bool codeActive = false)
+    private static IEnumerable<string> Rows(ComputerLogin login) => login.loginSelection!.allOptions.Select(o => o.text);
+
+    // Clicks the row of an account, then tells who is logged in.
+    private static Human? Select(ComputerLogin login, Human? human)
     {
-        var (player, login) = Stay(rented);
-        if (!passcode) player.passcode = null;
-        login.inputCodeActive = codeActive;
-        var option = new ComputerOSMultiSelect.OSMultiOption { human = ownAccount ? player : new Human { humanID = 2 } };
-        login.loginSelection!.selected = new ComputerOSMultiSelectElement { option = option };
+        login.loginSelection!.selected = login.loginSelection.spawned.Find(row => row.option!.human == human);
         login.OnNewUserSelected();
-        return login.controller!;
+        return login.controller!.loggedInAs;
     }
 
     [Fact]
     public void Load_AppliesEveryPatchAndSaysSo()
     {
-        Assert.Contains("[Info   :Cruncher List Fix] Cruncher List Fix 1.1.0 loaded.", LoadOutput);
+        Assert.Contains("[Info   :Cruncher List Fix] Cruncher List Fix 1.1.0 loaded.", Log.ToString());
         Assert.Equal(4, Harmony.GetAllPatchedMethods().Count(m => Harmony.GetPatchInfo(m).Owners.Contains(PluginInfo.Guid)));
     }
 
@@ -61,10 +57,9 @@ public class PluginTests
     public void Settings_ComeFromTheCfgFileElseTheDefaults()
     {
         var path = Path.GetTempFileName();
-        File.WriteAllText(path, "[Fixes]\nHotelRoomLogin = false\n[Debug]\nDebugLogging = true\n");
+        File.WriteAllText(path, "[Fixes]\nHotelRoomLogin = false\n[Debug]\nDebugLogging = true");
         var fromFile = new Settings(new ConfigFile(path));
-        File.Delete(path);
-        var defaults = new Settings(new ConfigFile(path));
+        var defaults = new Settings(new ConfigFile(path + ".none"));
         Assert.Equal((false, true), (fromFile.HotelRoomLogin.Value, fromFile.DebugLogging.Value));
         Assert.Equal((true, false), (defaults.HotelRoomLogin.Value, defaults.DebugLogging.Value));
     }
@@ -72,14 +67,14 @@ public class PluginTests
     [Fact]
     public void ListFix_TakesOwnedApartmentsOutOnlyWhileAnAppBuildsItsList()
     {
-        var (player, login) = Stay(rented: false);
+        var login = OpenLogin(rented: false);
         NewAddress home = new() { id = 3 }, office = new() { id = 4 };
-        player.apartmentsOwned.AddRange(new[] { home, office });
+        Player.Instance!.apartmentsOwned.AddRange(new[] { home, office });
         OwnedSeenBySpawnList.Clear();
 
         new VMailApp().OnSetup();
         login.OnSetup();
-        Assert.Equal(new[] { home, office }, player.apartmentsOwned);
+        Assert.Equal(new[] { home, office }, Player.Instance.apartmentsOwned);
 
         // An OnSetup that fails still ends its scope.
         Assert.ThrowsAny<Exception>(() => new ComputerLogin().OnSetup());
@@ -88,25 +83,34 @@ public class PluginTests
     }
 
     [Fact]
-    public void HotelLogin_YourAccountSignsYouInWithYourPasscodeOrAtOnce()
+    public void HotelLogin_InYourRoomYourAccountIsListedAndSignsYouIn()
     {
-        foreach (var passcode in new[] { true, false })
-        {
-            var cruncher = SignIn(rented: true, passcode: passcode);
-            Assert.Same(Player.Instance, cruncher.loggedInAs);
-            Assert.True(cruncher.appExited);
-        }
+        var login = OpenLogin(rented: true);
+        Assert.Equal(new[] { "R. Seven", "A. Moss" }, Rows(login));
+        Assert.Same(Player.Instance, Select(login, Player.Instance));
+
+        login = OpenLogin(rented: true);
+        Player.Instance!.passcode = null;
+        Assert.Same(Player.Instance, Select(login, Player.Instance));
+        Assert.True(login.controller!.appExited);
     }
 
     [Fact]
-    public void HotelLogin_NoSignInForAnotherAccountARoomNotYoursACodeBeingEnteredOrTheSettingOff()
+    public void HotelLogin_NotInARoomNotYoursForAnotherAccountWhileACodeIsEnteredOrWithTheSettingOff()
     {
-        Assert.Null(SignIn(rented: true, ownAccount: false).loggedInAs);
-        Assert.Null(SignIn(rented: false).loggedInAs);
-        Assert.Null(SignIn(rented: true, codeActive: true).loggedInAs);
+        Assert.Equal(new[] { "R. Seven" }, Rows(OpenLogin(rented: false)));
+
+        var login = OpenLogin(rented: true);
+        GameplayController.Instance!.hotelGuests.Clear();
+        Assert.Null(Select(login, Player.Instance));
+
+        login = OpenLogin(rented: true);
+        Assert.Null(Select(login, login.loginSelection!.allOptions[0].human));
+        login.inputCodeActive = true;
+        Assert.Null(Select(login, Player.Instance));
 
         Plugin.Cfg.HotelRoomLogin.Value = false;
-        try { Assert.Null(SignIn(rented: true).loggedInAs); }
+        try { Assert.Equal(new[] { "R. Seven" }, Rows(OpenLogin(rented: true))); }
         finally { Plugin.Cfg.HotelRoomLogin.Value = true; }
     }
 }
