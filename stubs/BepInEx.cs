@@ -1,5 +1,5 @@
-// Stand-in for BepInEx 6 (IL2CPP), the loader that hosts the plugin: the plugin attribute,
-// BasePlugin, and the log source and config file that it hands a plugin.
+// Stand-in for BepInEx 6 (IL2CPP), the loader: the plugin attribute, BasePlugin, and the log
+// source and config file that it hands a plugin.
 using System.Reflection;
 using BepInEx.Configuration;
 using BepInEx.Logging;
@@ -35,10 +35,7 @@ namespace BepInEx.Unity.IL2CPP
 
 namespace BepInEx.Configuration
 {
-    public class ConfigEntry<T>
-    {
-        public T Value { get; set; } = default!;
-    }
+    public class ConfigEntry<T> { public T Value = default!; }
 
     public class ConfigFile
     {
@@ -62,14 +59,10 @@ namespace BepInEx.Configuration
 
 namespace BepInEx.Logging
 {
-    public class ManualLogSource
+    public record ManualLogSource(string SourceName)
     {
-        private readonly string _name;
+        public void LogInfo(object data) => Console.WriteLine($"[Info   :{SourceName}] {data}");
 
-        public ManualLogSource(string name) => _name = name;
-
-        public void LogInfo(object data) => Console.WriteLine($"[Info   :{_name}] {data}");
-
-        public void LogWarning(object data) => Console.WriteLine($"[Warning:{_name}] {data}");
+        public void LogWarning(object data) => Console.WriteLine($"[Warning:{SourceName}] {data}");
     }
 }

@@ -1,6 +1,5 @@
-// Stand-in for the game Shadows of Doubt: the classes, fields and methods that the plugin reads
-// and patches, and the game's own calls that lead into the patched methods.
-using System.Runtime.CompilerServices;
+// Stand-in for the game Shadows of Doubt: what the plugin reads and patches, and the game's
+// calls that lead into the patched methods.
 using Il2CppInterop.Runtime;
 
 public class Passcode { public List<int> digits = new(); public List<int> GetDigits() => digits; }
@@ -9,10 +8,10 @@ public class Human
 {
     public int humanID;
     public bool isPlayer;
-    public string firstName = "", surName = "";
+    public string name = "";
     public Passcode? passcode;
 
-    public string GetInitialledName() => $"{firstName[..1]}. {surName}";
+    public string GetInitialledName() => $"{name[0]}. {name.Split(' ')[^1]}";
 }
 
 public class Player : Human
@@ -23,19 +22,15 @@ public class Player : Human
     public Player() => isPlayer = true;
 }
 
-public class NewAddress
-{
-    public int id;
-    public List<Human> inhabitants = new();
-}
+public class NewAddress { public int id; public List<Human> inhabitants = new(); }
 
 public class GameplayController
 {
     public static GameplayController? Instance;
     public List<HotelGuest> hotelGuests = new();
-
-    public class HotelGuest { public int humanID, addID; }
 }
+
+public class HotelGuest { public int humanID, addID; }
 
 public class NewGameLocation { public NewAddress? thisAsAddress; }
 public class NewNode { public NewGameLocation? gameLocation; }
@@ -68,7 +63,6 @@ public class ComputerOSMultiSelect : Il2CppObjectBase
         SpawnList();
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void SpawnList()
     {
         spawned.Clear();
@@ -82,20 +76,15 @@ public class ComputerLogin
     public ComputerOSMultiSelect? loginSelection = new();
     public bool inputCodeActive;
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnSetup()
     {
-        var options = new List<ComputerOSMultiSelect.OSMultiOption>();
-        foreach (var human in controller!.ic!.interactable!.node!.gameLocation!.thisAsAddress!.inhabitants)
-            options.Add(new ComputerOSMultiSelect.OSMultiOption { text = human.GetInitialledName(), human = human });
-        loginSelection!.UpdateElements(options);
+        var inhabitants = controller!.ic!.interactable!.node!.gameLocation!.thisAsAddress!.inhabitants;
+        loginSelection!.UpdateElements(inhabitants.Select(h => new ComputerOSMultiSelect.OSMultiOption { text = h.GetInitialledName(), human = h }).ToList());
     }
 
-    // A row was clicked: the game waits for the code.
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnNewUserSelected() { }
 
-    // The game's own sign-in: the code must be the selected account's passcode.
+    // The game's sign-in: the selected account's passcode logs it in.
     public void OnInputCode(List<int> code, float keyDelay)
     {
         var human = loginSelection?.selected?.option?.human;
@@ -110,6 +99,5 @@ public class VMailApp
 {
     public ComputerOSMultiSelect threadSelection = new();
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnSetup() => threadSelection.UpdateElements(new List<ComputerOSMultiSelect.OSMultiOption>());
 }

@@ -1,5 +1,5 @@
-// Stand-in for Il2CppInterop: the base of the game's objects. Pointer stands for the object's
-// address in the game: different for every object and fixed for its life.
+// Stand-in for Il2CppInterop: the base of the game's objects, whose Pointer stands for the
+// object's address in the game.
 namespace Il2CppInterop.Runtime;
 
 public class Il2CppObjectBase

@@ -71,7 +71,7 @@ public static class HotelLogin
         [HarmonyPrefix]
         public static void Prefix(ComputerOSMultiSelect __instance)
         {
-            if (_loginList == IntPtr.Zero || __instance.Pointer != _loginList) return;
+            if (__instance.Pointer != _loginList) return;
 
             try
             {
@@ -79,7 +79,7 @@ public static class HotelLogin
                 if (player == null) return;
 
                 foreach (var option in __instance.allOptions)
-                    if (option?.human != null && option.human.humanID == player.humanID) return;
+                    if (option?.human?.humanID == player.humanID) return;
 
                 __instance.allOptions.Add(new ComputerOSMultiSelect.OSMultiOption { text = player.GetInitialledName(), human = player });
 
