@@ -1,7 +1,5 @@
 using System;
-using CruncherListFix;
 using HarmonyLib;
-using Il2CppInterop.Runtime;
 
 namespace CruncherListFix;
 

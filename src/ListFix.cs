@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using HarmonyLib;
-using Il2CppInterop.Runtime;
 
 namespace CruncherListFix;
 

@@ -2,9 +2,7 @@ using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 using BepInEx.Unity.IL2CPP;
-using CruncherListFix;
 using HarmonyLib;
-using Il2CppInterop.Runtime;
 
 namespace CruncherListFix;
 
