@@ -53,8 +53,8 @@ public static class ListFix
             if (owned == null || owned.Count == 0) return;
 
             var saved = new List<NewAddress>();
-            foreach (var memberAddress in owned)
-                saved.Add(memberAddress);
+            foreach (var address in owned)
+                saved.Add(address);
 
             owned.Clear();
             __state = saved;
@@ -69,7 +69,7 @@ public static class ListFix
             if (owned == null) return;
 
             owned.Clear();
-            foreach (var memberAddress in __state) owned.Add(memberAddress);
+            foreach (var address in __state) owned.Add(address);
 
             if (Plugin.Cfg.DebugLogging.Value)
                 Plugin.Log.LogInfo($"kept the list whole, restored {__state.Count} owned apartments");
